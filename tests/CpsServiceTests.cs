@@ -1,7 +1,9 @@
+using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Text;
 using System.Threading.Tasks;
+using System.Windows.Forms;
 using Xunit;
 
 namespace CopyProtectSoftware
@@ -19,7 +21,8 @@ namespace CopyProtectSoftware
             return port;
         }
 
-        // Points the library at a free port with nothing listening, or, given an answer, at a listener that gives it once and returns the request's path and query.
+        // Points the library at a free port with nothing listening, or, given an answer, at a listener that gives it once
+        // within five seconds and returns the request's path and query.
         static Task<string> AnswerOnce(string answer)
         {
             var port = FreePort();
@@ -31,6 +34,7 @@ namespace CopyProtectSoftware
             var listener = new HttpListener();
             listener.Prefixes.Add($"http://127.0.0.1:{port}/");
             listener.Start();
+            Task.Delay(5000).ContinueWith(task => listener.Close());
             return Task.Run(() =>
             {
                 var context = listener.GetContext();
@@ -38,7 +42,6 @@ namespace CopyProtectSoftware
                 context.Response.ContentLength64 = body.Length;
                 context.Response.OutputStream.Write(body, 0, body.Length);
                 context.Response.Close();
-                listener.Close();
                 return context.Request.RawUrl;
             });
         }
@@ -66,14 +69,14 @@ namespace CopyProtectSoftware
         }
 
         [Fact]
-        public async Task ActivateSendsTheMachineAndIsRefused()
+        public void ActivateSendsTheMachineAndIsRefused()
         {
             CpsSettings.SoftwareCode = "SOFT1";
             var request = AnswerOnce(Refusal);
             var result = new CpsService().Activate("me@example.com", "TRANS1", "Me");
             Assert.False(result.Result);
             Assert.Equal("No license found", result.Description);
-            Assert.Equal($"/license/?activate=1&email=me@example.com&trans=TRANS1&sys={new HardwareHelper().GetHardwareId()}&soft=SOFT1", await request);
+            Assert.Equal($"/license/?activate=1&email=me@example.com&trans=TRANS1&sys={new HardwareHelper().GetHardwareId()}&soft=SOFT1", request.Result);
         }
 
         [Theory]
@@ -89,13 +92,50 @@ namespace CopyProtectSoftware
         }
 
         [Fact]
-        public async Task DeactivateIsRefusedOrCannotConnect()
+        public void DeactivateIsRefusedOrCannotConnect()
         {
             var request = AnswerOnce("false");
             Assert.False(new CpsService().Deactivate().Result);
-            Assert.StartsWith("/license/?deactivate=1&lic=", await request);
-            _ = AnswerOnce(null);
+            Assert.StartsWith("/license/?deactivate=1&lic=", request.Result);
+            AnswerOnce(null);
             Assert.Equal("Error connecting to license server", new CpsService().Deactivate().Description);
+        }
+
+        [Fact]
+        public void ActivateFormShowsTheRefusal()
+        {
+            var request = AnswerOnce(Refusal);
+            using (var form = new ActivateForm(new CpsService()))
+            {
+                form.Show();
+                var panel = form.Controls[0];
+                var boxes = panel.Controls.OfType<TextBox>().ToList();
+                boxes[0].Text = "Me";
+                boxes[1].Text = "me@example.com";
+                boxes[2].Text = "TRANS1";
+                panel.Controls.OfType<Button>().First().PerformClick();
+                Assert.Contains(panel.Controls.OfType<Label>(), label => label.Text == "No license found");
+                Assert.True(form.Visible);
+                Assert.Contains("email=me@example.com&trans=TRANS1&", request.Result);
+            }
+        }
+
+        [Fact]
+        public void DeactivateConfirmationDeactivatesOnYes()
+        {
+            var request = AnswerOnce("false");
+            var timer = new Timer { Interval = 100 };
+            timer.Tick += (sender, e) =>
+            {
+                foreach (var messageBox in Application.OpenForms.Cast<Form>().Where(form => form.Modal).ToList())
+                {
+                    messageBox.DialogResult = DialogResult.Yes;
+                }
+            };
+            timer.Start();
+            DeactivateConfirmation.Show(new CpsService());
+            timer.Dispose();
+            Assert.StartsWith("/license/?deactivate=1&", request.Result);
         }
     }
 }
