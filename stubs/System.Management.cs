@@ -39,9 +39,9 @@ namespace System.Management
             {
                 var names = new Dictionary<string, string> { ["model name"] = "Name", ["vendor_id"] = "Manufacturer", ["cpu family"] = "Family", ["Serial"] = "ProcessorId" };
                 var firstProcessor = File.ReadLines("/proc/cpuinfo").TakeWhile(line => line.Trim().Length > 0);
-                foreach (var field in firstProcessor.Select(line => line.Split(new[] { ':' }, 2)).Where(field => field.Length == 2 && names.ContainsKey(field[0].Trim())))
+                foreach (var field in firstProcessor.Select(line => line.Split(new[] { ':' }, 2).Select(part => part.Trim()).ToArray()).Where(field => field.Length == 2 && names.ContainsKey(field[0])))
                 {
-                    managementObject.Properties.Add(new PropertyData { Name = names[field[0].Trim()], Value = field[1].Trim() });
+                    managementObject.Properties.Add(new PropertyData { Name = names[field[0]], Value = field[1] });
                 }
             }
             return new List<ManagementObject> { managementObject };
