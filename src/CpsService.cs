@@ -2,9 +2,7 @@ using System;
 using System.IO;
 using System.Net;
 using System.Runtime.InteropServices;
-using System.Windows.Forms;
 using System.Xml;
-using CopyProtectSoftware;
 
 namespace CopyProtectSoftware
 {
