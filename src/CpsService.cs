@@ -20,7 +20,7 @@ namespace CopyProtectSoftware
         readonly string _softwareCode = CpsSettings.SoftwareCode;
 
         [DllImport("wininet.dll", EntryPoint = "InternetGetConnectedState")]
-        private static extern bool InternetGetConnectedState(out int Description, int ReservedValue);
+        private static extern bool InternetGetConnectedState(out int flags, int reserved);
 
         public CpsServiceResult Activate(string email, string transCode, string name)
         {
@@ -28,8 +28,7 @@ namespace CopyProtectSoftware
             var result = new CpsServiceResult();
             try
             {
-                var hardwareId = new HardwareHelper();
-                sys = hardwareId.GetHardwareId();
+                sys = new HardwareHelper().GetHardwareId();
             }
             catch (Exception)
             {
@@ -79,11 +78,11 @@ namespace CopyProtectSoftware
                 if (resultValue == "true")
                 {
                     // Activation success
-                    var lid = xmlDoc.SelectSingleNode("/processresult/id").InnerText;
-                    var act = xmlDoc.SelectSingleNode("/processresult/license").InnerText;
+                    var licid = xmlDoc.SelectSingleNode("/processresult/id").InnerText;
+                    var regcode = xmlDoc.SelectSingleNode("/processresult/license").InnerText;
                     Properties.Settings.Default.fullname = name;
-                    Properties.Settings.Default.licid = lid;
-                    Properties.Settings.Default.regcode = act;
+                    Properties.Settings.Default.licid = licid;
+                    Properties.Settings.Default.regcode = regcode;
                     Properties.Settings.Default.Save();
                     result.Result = true;
                     result.Description = "License validated";
