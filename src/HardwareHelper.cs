@@ -8,7 +8,7 @@ namespace CopyProtectSoftware
         
         public string GetHardwareId()
         {
-            var uuid = GetUuId();
+            var uuid = GetUuid();
             if (IsValidUuid(uuid))
             {
                 return Common.ComputeHashAsString(uuid);
@@ -28,10 +28,9 @@ namespace CopyProtectSoftware
             return cpuInfo;
         }
 
-        private static string GetUuId()
+        private static string GetUuid()
         {
-            var uuid = GetManagementObjectInfo("Win32_ComputerSystemProduct", "UUID");
-            return uuid;
+            return GetManagementObjectInfo("Win32_ComputerSystemProduct", "UUID");
         }
 
         private static bool IsValidUuid(string uuid)
@@ -39,9 +38,9 @@ namespace CopyProtectSoftware
             return uuid != "FFFFFFFF-FFFF-FFFF-FFFF-FFFFFFFFFFFF";
         }
 
-        private static string GetManagementObjectInfo(string key, string item)
+        private static string GetManagementObjectInfo(string className, string propertyName)
         {
-            var query = $"select * from {key}";
+            var query = $"select * from {className}";
             var searcher = new ManagementObjectSearcher(query);
 
             var value = string.Empty;
@@ -49,7 +48,7 @@ namespace CopyProtectSoftware
             foreach (var managementObject in searcher.Get())
             {
                 var properties = managementObject.Properties.Cast<PropertyData>();
-                foreach (var propertyData in properties.Where(pc => pc.Name == item))
+                foreach (var propertyData in properties.Where(pc => pc.Name == propertyName))
                 {
                     value = propertyData.Value.ToString();
                     stopSearch = true;
